@@ -1,0 +1,52 @@
+using System;
+using System.Windows.Controls;
+
+namespace SmartProtocol.Base {
+  public static class UIHelpers {
+    /// <summary>
+    /// Stores each column's display position and current width in column collection order, as
+    /// invariant strings? No, in current-culture text via ToString.
+    /// </summary>
+    public static void SaveDataGridView(DataGrid iDataGrid, string iSettingColOrderName, string iSettingColWidthName) {
+      System.Collections.Specialized.StringCollection columnOrders = new System.Collections.Specialized.StringCollection();
+      System.Collections.Specialized.StringCollection columnWidths = new System.Collections.Specialized.StringCollection();
+      columnOrders.Clear();
+      columnWidths.Clear();
+
+      foreach (DataGridColumn column in iDataGrid.Columns) {
+        columnOrders.Add(column.DisplayIndex.ToString());
+        columnWidths.Add(column.ActualWidth.ToString());
+      }
+
+      Helpers.SaveSettingValue(iSettingColOrderName, columnOrders);
+      Helpers.SaveSettingValue(iSettingColWidthName, columnWidths);
+    }
+
+    /// <summary>
+    /// Entries are applied by index, so the saved lists must match the grid's column order; -1
+    /// skips a column.
+    /// </summary>
+    public static void LoadDataGridsView(DataGrid iDataGrid, System.Collections.Specialized.StringCollection iColumnOrders, System.Collections.Specialized.StringCollection iColumnWidths) {
+      try {
+        if (iColumnOrders != null) {//ColumnOrders
+          for (int i = 0; i < iColumnOrders.Count; i++) {
+            int order = Convert.ToInt32(iColumnOrders[i]);
+
+            if (order != -1) {
+              iDataGrid.Columns[i].DisplayIndex = order;
+            }
+          }
+        }
+
+        if (iColumnWidths != null) {
+          for (int i = 0; i < iColumnWidths.Count; i++) {
+            double width = Convert.ToDouble(iColumnWidths[i]);
+            iDataGrid.Columns[i].Width = width;
+          }
+        }
+      }
+      catch (Exception) {
+      }
+    }
+  }
+}

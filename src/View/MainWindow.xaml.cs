@@ -1,0 +1,21 @@
+using SmartProtocol.Base;
+using SmartProtocol.ViewModel;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace SmartProtocol.View
+{
+    /// <summary>
+    /// Interaction logic for MainWindow.xaml
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+            // The view model reads and writes named controls in its constructor, so it must be
+            // created after InitializeComponent has built them.
+            this.DataContext = new MainWindowVM(this);
+        }
+    }
+}
