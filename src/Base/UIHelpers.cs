@@ -1,8 +1,19 @@
 using System;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Threading;
 
 namespace SmartProtocol.Base {
   public static class UIHelpers {
+    private static Action EmptyDelegate = delegate { };
+
+    /// <summary>
+    /// Lets the element paint now, before the caller blocks the UI thread.
+    /// </summary>
+    public static void Refresh(this UIElement iElement) {
+      iElement.Dispatcher.Invoke(DispatcherPriority.Render, EmptyDelegate);
+    }
+
     /// <summary>
     /// Stores each column's display position and current width in column collection order, as
     /// invariant strings? No, in current-culture text via ToString.

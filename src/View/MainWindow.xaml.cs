@@ -16,6 +16,17 @@ namespace SmartProtocol.View
             // The view model reads and writes named controls in its constructor, so it must be
             // created after InitializeComponent has built them.
             this.DataContext = new MainWindowVM(this);
+            UIHelpers.LoadDataGridsView(dgRouteData, Properties.Settings.Default.RouteDataColumnOrders, Properties.Settings.Default.RouteDataColumnWidths);
+        }
+
+        private void itmExit_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            UIHelpers.SaveDataGridView(dgRouteData, "RouteDataColumnOrders", "RouteDataColumnWidths");
         }
     }
 }

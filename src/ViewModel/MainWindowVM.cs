@@ -1,5 +1,4 @@
 using SmartProtocol.Base;
-using SmartProtocol.Connection;
 using SmartProtocol.Model;
 using SmartProtocol.Properties;
 using SmartProtocol.View;
