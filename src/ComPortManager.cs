@@ -42,9 +42,10 @@ namespace SmartProtocol {
       comPort.BaudRate = 19200;
       comPort.DataBits = 8;
       comPort.Parity = Parity.None;
-      // The port is fixed at 19200 baud, 8 data bits, no parity; Open throws when the port is busy
-      // or missing.
-      comPort.Close();
+      // The port is fixed at 19200 baud, 8 data bits, no parity. The port opened before is closed
+      // first, so choosing it again later finds it free; Open throws when the port is busy or
+      // missing.
+      CloseActivePort();
       comPort.Open();
 
       if (comPort.IsOpen) {
