@@ -13,6 +13,7 @@ string nameReply = args[1] + "\t" + args[2] + LINE_END;
 
 SerialPort port = new SerialPort(args[0], 19200, Parity.None, 8, StopBits.One);
 port.Open();
+Console.WriteLine("Listening on " + args[0]);
 
 while (true) {
   string command = port.ReadLine().Trim();

@@ -1,0 +1,122 @@
+using SmartProtocol.Model;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace SmartProtocol.Tests {
+  /// <summary>
+  /// Drives ComPortManager and DeviceManager over a socat pty pair, with the device stand-in on
+  /// the other end where a test wants a device. Every wait has a timeout.
+  /// </summary>
+  public class DeviceTests {
+    private const string NAME = "OLTS-100";
+    private const string SERIAL = "SN12345";
+
+    [Fact]
+    public void ConnectReadsTheDeviceNameAndSerialNumber() {
+      using (PtyPair pair = new PtyPair(true)) {
+        DeviceManager device = new DeviceManager(pair.OpenPort());
+
+        Assert.Equal(NAME, Within(10, () => device.DeviceName));
+        Assert.Equal(SERIAL, Within(10, () => device.DeviceSN));
+        WaitForTheCountdown();
+        Assert.True(Within(10, () => device.CheckConnectionToDevice()));
+      }
+    }
+
+    [Fact]
+    public void ImportReturnsTheDeviceReadingsInOrder() {
+      using (PtyPair pair = new PtyPair(true)) {
+        DeviceManager device = new DeviceManager(pair.OpenPort());
+        Within(10, () => device.DeviceName);
+        WaitForTheCountdown();
+
+        IList<Meranie> merania = Within(10, () => device.GetMeraniaFromDevice());
+
+        Assert.Equal(new[] { "1/2", "3/4" }, new[] { merania[0].Pozicia, merania[1].Pozicia });
+        Assert.Equal(new[] { 1310.0, 1550.0 }, new[] { merania[0].WaveLength, merania[1].WaveLength });
+        Assert.Equal(new[] { 0.35, 1.25 }, new[] { merania[0].Hodnota, merania[1].Hodnota });
+        Assert.Equal(2, merania.Count);
+        Assert.All(merania, meranie => Assert.False(meranie.Zapisat));
+        Assert.All(merania, meranie => Assert.Equal(1, meranie.SmerMerania));
+      }
+    }
+
+    [Fact]
+    public void NoDeviceGivesNoNameAfterTheCountdown() {
+      using (PtyPair pair = new PtyPair(false)) {
+        DeviceManager device = new DeviceManager(pair.OpenPort());
+
+        Assert.Equal(string.Empty, Within(10, () => device.DeviceName));
+        WaitForTheCountdown();
+        Assert.False(Within(10, () => device.CheckConnectionToDevice()));
+      }
+    }
+
+    /// <summary>
+    /// A name query leaves ComPortManager's countdown worker running for up to a second after the
+    /// reply; the next request waits until it has ended.
+    /// </summary>
+    private static void WaitForTheCountdown() {
+      Thread.Sleep(1500);
+    }
+
+    private static T Within<T>(int iSeconds, Func<T> iCall) {
+      Task<T> task = Task.Run(iCall);
+      Assert.True(task.Wait(TimeSpan.FromSeconds(iSeconds)), "no answer in time");
+      return task.Result;
+    }
+
+    /// <summary>
+    /// A socat pty pair: the program opens one end; the stand-in, when wanted, holds the other.
+    /// </summary>
+    private class PtyPair : IDisposable {
+      private readonly string _folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+      private readonly Process _socat;
+      private readonly Process _standIn;
+
+      public PtyPair(bool iWithDevice) {
+        Directory.CreateDirectory(_folder);
+        string devicePort = Path.Combine(_folder, "dev");
+        string appPort = Path.Combine(_folder, "app");
+        _socat = Process.Start("socat", string.Format("pty,raw,echo=0,link={0} pty,raw,echo=0,link={1}", devicePort, appPort));
+
+        for (int i = 0; i < 50 && !(File.Exists(devicePort) && File.Exists(appPort)); i++) {
+          Thread.Sleep(100);
+        }
+
+        if (iWithDevice) {
+          string readings = Path.Combine(_folder, "readings.txt");
+          File.WriteAllLines(readings, new[] { "1\t2\t1310\t0.35", "3\t4\t1550\t1.25" });
+          ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+          foreach (string argument in new[] { Path.Combine(AppContext.BaseDirectory, "DeviceStandIn.dll"), devicePort, NAME, SERIAL, readings }) {
+            start.ArgumentList.Add(argument);
+          }
+          _standIn = Process.Start(start);
+          Within(20, () => _standIn.StandardOutput.ReadLine());
+        }
+      }
+
+      public ComPortManager OpenPort() {
+        ComPortManager portManager = new ComPortManager();
+        Assert.True(portManager.OpenComPort(Path.Combine(_folder, "app")));
+        return portManager;
+      }
+
+      public void Dispose() {
+        foreach (Process process in new[] { _standIn, _socat }) {
+          if (process != null) {
+            process.Kill();
+            process.WaitForExit(5000);
+          }
+        }
+
+        Directory.Delete(_folder, true);
+      }
+    }
+  }
+}
