@@ -76,16 +76,17 @@ namespace SmartProtocol.Tests {
     /// </summary>
     private class PtyPair : IDisposable {
       private readonly string _folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+      private readonly string _appPort;
       private readonly Process _socat;
       private readonly Process _standIn;
 
       public PtyPair(bool iWithDevice) {
         Directory.CreateDirectory(_folder);
         string devicePort = Path.Combine(_folder, "dev");
-        string appPort = Path.Combine(_folder, "app");
-        _socat = Process.Start("socat", string.Format("pty,raw,echo=0,link={0} pty,raw,echo=0,link={1}", devicePort, appPort));
+        _appPort = Path.Combine(_folder, "app");
+        _socat = Process.Start("socat", string.Format("pty,raw,echo=0,link={0} pty,raw,echo=0,link={1}", devicePort, _appPort));
 
-        for (int i = 0; i < 50 && !(File.Exists(devicePort) && File.Exists(appPort)); i++) {
+        for (int i = 0; i < 50 && !(File.Exists(devicePort) && File.Exists(_appPort)); i++) {
           Thread.Sleep(100);
         }
 
@@ -103,7 +104,7 @@ namespace SmartProtocol.Tests {
 
       public ComPortManager OpenPort() {
         ComPortManager portManager = new ComPortManager();
-        Assert.True(portManager.OpenComPort(Path.Combine(_folder, "app")));
+        Assert.True(portManager.OpenComPort(_appPort));
         return portManager;
       }
 
