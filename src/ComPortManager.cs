@@ -59,19 +59,21 @@ namespace SmartProtocol {
 
     /// <summary>
     /// Blocks the caller until the reply ends with the stop string or, when the wait time is not
-    /// -1, the countdown ends. With -1 the call waits for the stop string only.
+    /// -1, the countdown ends before any reply. With -1 the call waits for the stop string only.
     /// </summary>
     public string SendDataAndWaitForResponse(string iData, string iStopString, int iWaitTime) {
       string receivedData = string.Empty;
       _stopText = iStopString;
       _waitTime = iWaitTime;
       _signalEvent = new ManualResetEvent(false);
-      // DoWork is attached per call and removed afterwards, so one handler is registered at a
-      // time.
+      // Each call has a worker of its own that is handed this call's event, so a countdown still
+      // running from the call before neither ends this one nor keeps it from being timed. DoWork
+      // is attached per call and removed afterwards, so one handler is registered at a time.
+      _bWorker = new BackgroundWorker() { WorkerSupportsCancellation = true };
       _bWorker.DoWork += _bWorker_DoWork;
 
-      if (_waitTime != -1 && !_bWorker.IsBusy) {
-        _bWorker.RunWorkerAsync();
+      if (_waitTime != -1) {
+        _bWorker.RunWorkerAsync(_signalEvent);
       }
 
       // Clears stale data before writing, because replies are collected only while the wait flag
@@ -91,7 +93,7 @@ namespace SmartProtocol {
 
     /// <summary>
     /// Ticks once a second; 5 gives a timeout of about five seconds. Cancellation exits the loop
-    /// but the event is set either way.
+    /// without setting the event.
     /// </summary>
     private void _bWorker_DoWork(object sender, DoWorkEventArgs e) {
       BackgroundWorker worker = sender as BackgroundWorker;
@@ -106,7 +108,9 @@ namespace SmartProtocol {
         Thread.Sleep(1000);
       }
 
-      _signalEvent.Set();
+      if (!worker.CancellationPending) {
+        ((ManualResetEvent)e.Argument).Set();
+      }
     }
 
     public void CloseActivePort() {

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Ports;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -23,7 +24,6 @@ namespace SmartProtocol.Tests {
 
         Assert.Equal(NAME, Within(10, () => device.DeviceName));
         Assert.Equal(SERIAL, Within(10, () => device.DeviceSN));
-        WaitForTheCountdown();
         Assert.True(Within(10, () => device.CheckConnectionToDevice()));
       }
     }
@@ -33,7 +33,6 @@ namespace SmartProtocol.Tests {
       using (PtyPair pair = new PtyPair(true)) {
         DeviceManager device = new DeviceManager(pair.OpenPort());
         Within(10, () => device.DeviceName);
-        WaitForTheCountdown();
 
         IList<Meranie> merania = Within(10, () => device.GetMeraniaFromDevice());
 
@@ -52,17 +51,44 @@ namespace SmartProtocol.Tests {
         DeviceManager device = new DeviceManager(pair.OpenPort());
 
         Assert.Equal(string.Empty, Within(10, () => device.DeviceName));
-        WaitForTheCountdown();
         Assert.False(Within(10, () => device.CheckConnectionToDevice()));
       }
     }
 
+    [Fact]
+    public void ATimedRequestEndsOnTheStopStringOrOnItsOwnCountdown() {
+      using (PtyPair pair = new PtyPair(false))
+      using (SerialPort device = new SerialPort(pair.DevicePort, 19200)) {
+        device.Open();
+        ComPortManager portManager = pair.OpenPort();
+        string reply = NAME + "\t" + SERIAL + "\n\r";
+
+        // Answered at once, then in two chunks a countdown tick apart
+        Assert.Equal(reply, Request(portManager, device, reply));
+        Assert.Equal(reply, Request(portManager, device, NAME + "\t", SERIAL + "\n\r"));
+        // Answered at once, then not at all while the countdown before may still be running
+        Assert.Equal(reply, Request(portManager, device, reply));
+        Assert.Equal(string.Empty, Request(portManager, device));
+      }
+    }
+
     /// <summary>
-    /// A name query leaves ComPortManager's countdown worker running for up to a second after the
-    /// reply; the next request waits until it has ended.
+    /// Sends "n" with a 5 s timeout while the test plays the device: it writes the first chunk at
+    /// once and each further one 1.5 s after the one before. It has a thread of its own, so the
+    /// blocked waits on pool threads do not hold back the port's events.
     /// </summary>
-    private static void WaitForTheCountdown() {
-      Thread.Sleep(1500);
+    private static string Request(ComPortManager iPortManager, SerialPort iDevice, params string[] iChunks) {
+      Task answer = Task.Factory.StartNew(() => {
+        iDevice.ReadLine();
+
+        for (int i = 0; i < iChunks.Length; i++) {
+          Thread.Sleep(i == 0 ? 0 : 1500);
+          iDevice.Write(iChunks[i]);
+        }
+      }, TaskCreationOptions.LongRunning);
+      string received = Within(10, () => iPortManager.SendDataAndWaitForResponse("n", "\n\r", 5));
+      Assert.True(answer.Wait(5000), "the device did not finish its answer");
+      return received;
     }
 
     private static T Within<T>(int iSeconds, Func<T> iCall) {
@@ -76,17 +102,18 @@ namespace SmartProtocol.Tests {
     /// </summary>
     private class PtyPair : IDisposable {
       private readonly string _folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+      public readonly string DevicePort;
       private readonly string _appPort;
       private readonly Process _socat;
       private readonly Process _standIn;
 
       public PtyPair(bool iWithDevice) {
         Directory.CreateDirectory(_folder);
-        string devicePort = Path.Combine(_folder, "dev");
+        DevicePort = Path.Combine(_folder, "dev");
         _appPort = Path.Combine(_folder, "app");
-        _socat = Process.Start("socat", string.Format("pty,raw,echo=0,link={0} pty,raw,echo=0,link={1}", devicePort, _appPort));
+        _socat = Process.Start("socat", string.Format("pty,raw,echo=0,link={0} pty,raw,echo=0,link={1}", DevicePort, _appPort));
 
-        for (int i = 0; i < 50 && !(File.Exists(devicePort) && File.Exists(_appPort)); i++) {
+        for (int i = 0; i < 50 && !(File.Exists(DevicePort) && File.Exists(_appPort)); i++) {
           Thread.Sleep(100);
         }
 
@@ -94,7 +121,7 @@ namespace SmartProtocol.Tests {
           string readings = Path.Combine(_folder, "readings.txt");
           File.WriteAllLines(readings, new[] { "1\t2\t1310\t0.35", "3\t4\t1550\t1.25" });
           ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
-          foreach (string argument in new[] { Path.Combine(AppContext.BaseDirectory, "DeviceStandIn.dll"), devicePort, NAME, SERIAL, readings }) {
+          foreach (string argument in new[] { Path.Combine(AppContext.BaseDirectory, "DeviceStandIn.dll"), DevicePort, NAME, SERIAL, readings }) {
             start.ArgumentList.Add(argument);
           }
           _standIn = Process.Start(start);
