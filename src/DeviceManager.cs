@@ -47,6 +47,12 @@ namespace SmartProtocol {
 
     public IList<Meranie> GetMeraniaFromDevice() {
       IList<Meranie> meralacnakalibracie = new List<Meranie>();
+
+      // The name reply to remove below is known only after a name query.
+      if (string.IsNullOrEmpty(_deviceNameText)) {
+        GetDeviceNameAndSerialNumber();
+      }
+
       // Waits with no timeout, so the call returns only after the device sends the closing blank
       // line.
       string merania = _portManager.SendDataAndWaitForResponse("u", MEASURE_STOP, -1);

@@ -31,7 +31,8 @@ namespace SmartProtocol.Tests {
     [Fact]
     public void ImportReturnsTheDeviceReadingsInOrder() {
       using (PtyPair pair = new PtyPair(true)) {
-        DeviceManager device = new DeviceManager(pair.OpenPort());
+        ComPortManager portManager = pair.OpenPort();
+        DeviceManager device = new DeviceManager(portManager);
         Within(10, () => device.DeviceName);
 
         IList<Meranie> merania = Within(10, () => device.GetMeraniaFromDevice());
@@ -42,6 +43,8 @@ namespace SmartProtocol.Tests {
         Assert.Equal(2, merania.Count);
         Assert.All(merania, meranie => Assert.False(meranie.Zapisat));
         Assert.All(merania, meranie => Assert.Equal(1, meranie.SmerMerania));
+        // A download with no name query before it
+        Assert.Equal(2, Within(10, () => new DeviceManager(portManager).GetMeraniaFromDevice()).Count);
       }
     }
 
