@@ -29,14 +29,15 @@ namespace SmartProtocol.Base {
     }
 
     /// <summary>
-    /// Tries the current culture, then en-US, then invariant; with a comma culture, "1.5" may still
-    /// parse through en-US.
+    /// Tries the current culture, then en-US, then invariant; with a comma culture, "1.5" still
+    /// parses through en-US.
     /// </summary>
     public static double GetDouble(string value, double defaultValue) {
       double result;
 
-      // Try parsing in the current culture
-      if (!double.TryParse(value, NumberStyles.Any, CultureInfo.CurrentCulture, out result) &&
+      // Try parsing in the current culture, without group separators, so a culture whose group
+      // separator is the dot leaves "1.5" to en-US
+      if (!double.TryParse(value, NumberStyles.Any & ~NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out result) &&
         // Then try in US english
         !double.TryParse(value, NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out result) &&
         // Then in neutral language
