@@ -18,8 +18,8 @@ namespace SmartProtocol {
     private string _deviceNameText = string.Empty;
     private ComPortManager _portManager;
 
-    public DeviceManager(ComPortManager _portManager) {
-      this._portManager = _portManager;
+    public DeviceManager(ComPortManager iPortManager) {
+      _portManager = iPortManager;
     }
 
     /// <summary>
@@ -46,7 +46,7 @@ namespace SmartProtocol {
     }
 
     public IList<Meranie> GetMeraniaFromDevice() {
-      IList<Meranie> meralacnakalibracie = new List<Meranie>();
+      IList<Meranie> zoznamMerani = new List<Meranie>();
 
       // The name reply to remove below is known only after a name query.
       if (string.IsNullOrEmpty(_deviceNameText)) {
@@ -67,14 +67,14 @@ namespace SmartProtocol {
         // throw. Values that do not parse become 0.
         meranieDetail = item.Split(new string[] { TAB }, StringSplitOptions.None);
 
-        meralacnakalibracie.Add(new Meranie() {
+        zoznamMerani.Add(new Meranie() {
           Pozicia = string.Format("{0}/{1}", meranieDetail[0], meranieDetail[1]),
-          WaveLength = Helpers.GetDouble(meranieDetail[2].ToString(), 0),
-          Hodnota = Helpers.GetDouble(meranieDetail[3].ToString(), 0)
+          WaveLength = Helpers.GetDouble(meranieDetail[2], 0),
+          Hodnota = Helpers.GetDouble(meranieDetail[3], 0)
         });
       }
 
-      return meralacnakalibracie;
+      return zoznamMerani;
     }
 
     public bool CheckConnectionToDevice() {
@@ -91,14 +91,14 @@ namespace SmartProtocol {
     }
 
     private void GetDeviceNameAndSerialNumber() {
-      string deviceName = _portManager.SendDataAndWaitForResponse("n", SmartProtocol.DeviceManager.BASIC_STOP, 5);
-      _deviceNameText = deviceName;
+      string deviceNameText = _portManager.SendDataAndWaitForResponse("n", BASIC_STOP, 5);
+      _deviceNameText = deviceNameText;
 
       try {
         // Reply layout is name, tab, serial number, then the line end; without a tab IndexOf gives
         // -1 and Substring throws, which clears both values.
-        _deviceName = deviceName.Substring(0, deviceName.IndexOf(TAB)).Replace(BASIC_STOP, string.Empty);
-        _deviceSN = deviceName.Substring((deviceName.IndexOf(TAB) + 1), deviceName.Length - deviceName.IndexOf(TAB) - 1).Replace(BASIC_STOP, string.Empty);
+        _deviceName = deviceNameText.Substring(0, deviceNameText.IndexOf(TAB)).Replace(BASIC_STOP, string.Empty);
+        _deviceSN = deviceNameText.Substring((deviceNameText.IndexOf(TAB) + 1), deviceNameText.Length - deviceNameText.IndexOf(TAB) - 1).Replace(BASIC_STOP, string.Empty);
       }
       catch (Exception) {
         _deviceName = string.Empty;
