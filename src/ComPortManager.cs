@@ -50,7 +50,7 @@ namespace SmartProtocol {
 
       if (comPort.IsOpen) {
         _port = comPort;
-        _port.DataReceived += new SerialDataReceivedEventHandler(port_DataReceived);
+        _port.DataReceived += port_DataReceived;
         succefull = true;
       }
 

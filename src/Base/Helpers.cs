@@ -22,10 +22,8 @@ namespace SmartProtocol.Base {
     /// "06:00".
     /// </summary>
     public static string DoubleToTimeText(double iTime) {
-      string resultText = string.Empty;
       TimeSpan ts = TimeSpan.FromDays(iTime);
-      resultText = string.Format("{0}:{1}", ts.Hours.ToString("00"), ts.Minutes.ToString("00"));
-      return resultText;
+      return string.Format("{0}:{1}", ts.Hours.ToString("00"), ts.Minutes.ToString("00"));
     }
 
     /// <summary>
