@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -16,13 +17,11 @@ namespace SmartProtocol.Base {
 
     /// <summary>
     /// Stores each column's display position and current width in column collection order, as
-    /// invariant strings? No, in current-culture text via ToString.
+    /// current-culture text.
     /// </summary>
     public static void SaveDataGridView(DataGrid iDataGrid, string iSettingColOrderName, string iSettingColWidthName) {
-      System.Collections.Specialized.StringCollection columnOrders = new System.Collections.Specialized.StringCollection();
-      System.Collections.Specialized.StringCollection columnWidths = new System.Collections.Specialized.StringCollection();
-      columnOrders.Clear();
-      columnWidths.Clear();
+      StringCollection columnOrders = new StringCollection();
+      StringCollection columnWidths = new StringCollection();
 
       foreach (DataGridColumn column in iDataGrid.Columns) {
         columnOrders.Add(column.DisplayIndex.ToString());
@@ -37,7 +36,7 @@ namespace SmartProtocol.Base {
     /// Entries are applied by index, so the saved lists must match the grid's column order; -1
     /// skips a column.
     /// </summary>
-    public static void LoadDataGridsView(DataGrid iDataGrid, System.Collections.Specialized.StringCollection iColumnOrders, System.Collections.Specialized.StringCollection iColumnWidths) {
+    public static void LoadDataGridView(DataGrid iDataGrid, StringCollection iColumnOrders, StringCollection iColumnWidths) {
       try {
         if (iColumnOrders != null) {//ColumnOrders
           for (int i = 0; i < iColumnOrders.Count; i++) {

@@ -16,7 +16,7 @@ namespace SmartProtocol.View
             // The view model reads and writes named controls in its constructor, so it must be
             // created after InitializeComponent has built them.
             this.DataContext = new MainWindowVM(this);
-            UIHelpers.LoadDataGridsView(dgRouteData, Properties.Settings.Default.RouteDataColumnOrders, Properties.Settings.Default.RouteDataColumnWidths);
+            UIHelpers.LoadDataGridView(dgRouteData, Properties.Settings.Default.RouteDataColumnOrders, Properties.Settings.Default.RouteDataColumnWidths);
         }
 
         private void itmExit_Click(object sender, RoutedEventArgs e)
