@@ -51,7 +51,7 @@ namespace SmartProtocol.ViewModel
             // This must run after _languageManager exists, because it reads NoConnectedDeviceText.
             SetNoConnectedDevice();
 
-            // Port discovery runs once after a delay of 300, not inside the constructor, so the
+            // Port discovery runs once after a delay of 300 ms, not inside the constructor, so the
             // window can appear before port opening and device probing begin.
             var oneTimeAct = new OneTimeAction((p) =>
             {                
@@ -102,7 +102,7 @@ namespace SmartProtocol.ViewModel
         #region properties
 
         /// <summary>
-        /// Gets or sets the lst of measures.
+        /// Gets or sets the list of measurements.
         /// </summary>
         /// <value>
         /// The lst of measures.
@@ -231,17 +231,17 @@ namespace SmartProtocol.ViewModel
             return true;
         }
 
-        private RelayCommand _CreateSmartProtocolCommand;
+        private RelayCommand _createSmartProtocolCommand;
 
         public RelayCommand CreateSmartProtocolCommand
         {
             get
             {
-                if (_CreateSmartProtocolCommand == null)
+                if (_createSmartProtocolCommand == null)
                 {
-                    _CreateSmartProtocolCommand = new RelayCommand(p => this.OnCreateSmartProtocol());
+                    _createSmartProtocolCommand = new RelayCommand(p => this.OnCreateSmartProtocol());
                 }
-                return _CreateSmartProtocolCommand;
+                return _createSmartProtocolCommand;
             }
         }
 
@@ -277,17 +277,17 @@ namespace SmartProtocol.ViewModel
             }
         }
 
-        private RelayCommand _ExportXLSCommand;
+        private RelayCommand _exportXLSCommand;
 
         public RelayCommand ExportXLSCommand
         {
             get
             {
-                if (_ExportXLSCommand == null)
+                if (_exportXLSCommand == null)
                 {
-                    _ExportXLSCommand = new RelayCommand(p => this.OnExportXLS());
+                    _exportXLSCommand = new RelayCommand(p => this.OnExportXLS());
                 }
-                return _ExportXLSCommand;
+                return _exportXLSCommand;
             }
         }
 
