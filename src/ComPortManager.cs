@@ -13,17 +13,13 @@ namespace SmartProtocol {
   /// </summary>
   public class ComPortManager {
     private StringBuilder _receivedData = new StringBuilder();
-    private BackgroundWorker _bWorker = new BackgroundWorker();
+    private BackgroundWorker _bWorker;
 
     private SerialPort _port;
     private ManualResetEvent _signalEvent;
     private string _stopText;
     private int _waitTime = -1;
     private bool _waitForResponse;
-
-    public ComPortManager() {
-      _bWorker.WorkerSupportsCancellation = true;
-    }
 
     public IList<string> GetPortNames() {
       IList<string> ports = GetActivePortNames();
@@ -67,8 +63,7 @@ namespace SmartProtocol {
       _waitTime = iWaitTime;
       _signalEvent = new ManualResetEvent(false);
       // Each call has a worker of its own that is handed this call's event, so a countdown still
-      // running from the call before neither ends this one nor keeps it from being timed. DoWork
-      // is attached per call and removed afterwards, so one handler is registered at a time.
+      // running from the call before neither ends this one nor keeps it from being timed.
       _bWorker = new BackgroundWorker() { WorkerSupportsCancellation = true };
       _bWorker.DoWork += _bWorker_DoWork;
 
@@ -84,7 +79,6 @@ namespace SmartProtocol {
       _signalEvent.WaitOne();
       _signalEvent.Reset();
       _waitForResponse = false;
-      _bWorker.DoWork -= _bWorker_DoWork;
 
       receivedData = _receivedData.ToString();
       _receivedData.Clear();
