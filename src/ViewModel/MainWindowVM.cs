@@ -105,7 +105,7 @@ namespace SmartProtocol.ViewModel
         /// Gets or sets the list of measurements.
         /// </summary>
         /// <value>
-        /// The lst of measures.
+        /// The list of measurements.
         /// </value>
         public ObservableCollection<Meranie> ZoznamMerani
         {
